@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Runtime.Serialization.Json;
 
 namespace CurrencyWCR

@@ -37,5 +37,26 @@ namespace MD5
         }
     }
 
-     
+    public class MD5
+    {
+        private string m_szValue = null;
+
+        public string Value
+        {
+            get { return m_szValue; }
+            set { m_szValue = value; }
+        }
+
+        /// <summary>
+        /// MD5 digest of Value as 32 hex digits, each char taken as one byte
+        /// </summary>
+        public string FingerPrint
+        {
+            get
+            {
+                Byte[] data = Array.ConvertAll(m_szValue.ToCharArray(), c => (Byte)c);
+                return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(data));
+            }
+        }
+    }
 }
