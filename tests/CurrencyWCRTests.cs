@@ -83,27 +83,32 @@ namespace Tests
         }
 
         [Fact]
-        public void TriggerWCR_RejectsContentWhoseHashDoesNotMatch()
+        public void TriggerWCR_RejectsContentThatFailsTheCheck()
         {
-            // The hash of the real convertcurrency address, sent with another address.
+            // The hash of the real convertcurrency address sent with another address, content
+            // without urls, and content that isn't JSON.
             string prefix = "http://127.0.0.1:" + WcrServerFixture.FreePort() + "/";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();
-            Task.Run(() =>
-            {
-                HttpListenerContext ctx = listener.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes("{\"urls\":[{\"convertcurrency\":\"http://other.example.com/convert\"}],\"hash\":\"171719946fd2ccf57ff179fdeefc34c6\"}");
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            });
             SetDevice("M7", "SKU1", "CID__001", prefix + "wcr");
+            foreach (string content in new[] { "{\"urls\":[{\"convertcurrency\":\"http://other.example.com/convert\"}],\"hash\":\"171719946fd2ccf57ff179fdeefc34c6\"}",
+                "{\"hash\":\"171719946fd2ccf57ff179fdeefc34c6\"}", "not json" })
+            {
+                Task.Run(() =>
+                {
+                    HttpListenerContext ctx = listener.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes(content);
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                });
 
-            WCRProxyResponseEventArgs resp = Trigger();
+                WCRProxyResponseEventArgs resp = Trigger();
+
+                Assert.False(resp.bSuccess);
+                Assert.Equal(WCRRespType.RespOK, resp.wcrRespType);
+            }
             listener.Stop();
-
-            Assert.False(resp.bSuccess);
-            Assert.Equal(WCRRespType.RespOK, resp.wcrRespType);
         }
 
         [Fact]

@@ -104,8 +104,16 @@ namespace CurrencyWCR
                 ResponseMessage szRSMessage = null;
                 string strBefroe = string.Empty;
                 string strAfter = string.Empty;
-                ParseJSON(strJSON, out szRSMessage);
-                strBefroe = "YOUR_SALT_HERE+convertcurrency" + szRSMessage.m_ListUrls[0];
+                try
+                {
+                    ParseJSON(strJSON, out szRSMessage);
+                    strBefroe = "YOUR_SALT_HERE+convertcurrency" + szRSMessage.m_ListUrls[0];
+                }
+                catch (Exception)
+                {
+                    // Content that isn't JSON or names no convertcurrency address can't be checked.
+                    return false;
+                }
                 MD5.MD5 szaa = new MD5.MD5 { Value = strBefroe };
                 strAfter = szaa.FingerPrint.ToLower();
                 if (strAfter != szRSMessage.Hash)
