@@ -1,8 +1,7 @@
 namespace WidgetContentRouter
 {
 	/// <summary>
-	/// Only a property holder. WidgetContentRouter casts every IRequestMessage to this class, so
-	/// any other implementation fails with InvalidCastException.
+	/// Only a property holder.
 	/// </summary>
 	public class RequestMessage : IRequestMessage
 	{

@@ -50,15 +50,18 @@ namespace WidgetContentRouter
 		private void ResponseCallback(System.IAsyncResult asynchronousResult)
 		{
 			string text = string.Empty;
+			// Set once the result is raised, so that a subscriber's exception doesn't raise a second one.
+			bool bRaised = false;
+			System.Net.HttpWebResponse response = null;
 
 			try
 			{
-				// A WebException thrown here is reported as NotFound, whatever the real status
-				// was.
-				System.Net.HttpWebResponse response = m_HttpWebRequest.EndGetResponse(asynchronousResult) as System.Net.HttpWebResponse;
+				// An error status comes as a WebException that holds the response.
+				response = m_HttpWebRequest.EndGetResponse(asynchronousResult) as System.Net.HttpWebResponse;
 
 				if (response == null)
 				{
+					bRaised = true;
 					OnWCRDownloadFinished(string.Empty, WCRRespType.NotFound);
 					return;
 				}
@@ -72,37 +75,50 @@ namespace WidgetContentRouter
 					text = sr.ReadToEnd();
 					// Subscribers run on the thread that runs this callback, which is not
 					// necessarily the UI thread.
+					bRaised = true;
 					OnWCRDownloadFinished(text, WCRRespType.RespOK);
 					sr.Close();
 				}
 				else if (httpstatus == System.Net.HttpStatusCode.NotFound)
 				{
+					bRaised = true;
 					OnWCRDownloadFinished(string.Empty, WCRRespType.NotFound);
 				}
 				else
 				{
+					bRaised = true;
 					OnWCRDownloadFinished(string.Empty, WCRRespType.NotResponse);
 				}
-				response.Close();
 			}
-			catch (System.Net.WebException)
+			catch (System.Net.WebException ex)
 			{
-				OnWCRDownloadFinished(string.Empty, WCRRespType.NotFound);
+				if (!bRaised)
+				{
+					// No response at all, as from an unreachable server, is NotFound too.
+					response = ex.Response as System.Net.HttpWebResponse;
+					OnWCRDownloadFinished(string.Empty, (response == null || response.StatusCode == System.Net.HttpStatusCode.NotFound) ? WCRRespType.NotFound : WCRRespType.NotResponse);
+				}
 			}
 			catch (System.Exception)
 			{
-				OnWCRDownloadFinished(string.Empty, WCRRespType.NotResponse);
+				if (!bRaised)
+					OnWCRDownloadFinished(string.Empty, WCRRespType.NotResponse);
+			}
+			finally
+			{
+				if (response != null)
+					response.Close();
 			}
 		}
 
 		//Asynchronous handling		
 		private void GetStreamCallback(System.IAsyncResult asynchronousResult)
 		{
-			// AsyncState must be a RequestMessage. Pty is not sent in this body, e.g.
+			// AsyncState must be an IRequestMessage. Pty is not sent in this body, e.g.
 			// "mid=7&sku=A1&cid=c".
-			RequestMessage request = (RequestMessage)asynchronousResult.AsyncState;
+			IRequestMessage request = (IRequestMessage)asynchronousResult.AsyncState;
 
-			string postData = "mid=" + request.Mid + "&sku=" + request.Sku + "&cid=" + request.Cid;
+			string postData = "mid=" + System.Net.WebUtility.UrlEncode(request.Mid) + "&sku=" + System.Net.WebUtility.UrlEncode(request.Sku) + "&cid=" + System.Net.WebUtility.UrlEncode(request.Cid);
 			System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
 			byte[] byteArray = encoding.GetBytes(postData);
 
@@ -120,8 +136,8 @@ namespace WidgetContentRouter
 
 		public void RequestMessage(IRequestMessage request)
 		{
-			// A null request passes the cast and is reported as NotFound.
-			RequestMessage r = (RequestMessage)request;
+			// A null request is reported as NotFound.
+			IRequestMessage r = request;
 			if (r == null || r.URL == null)
 			{
 				OnWCRDownloadFinished(string.Empty, WCRRespType.NotFound);
@@ -130,17 +146,17 @@ namespace WidgetContentRouter
 
 			System.Text.StringBuilder sbuilder = new System.Text.StringBuilder(r.URL);
 			sbuilder.Append("?mid=");
-			sbuilder.Append(r.Mid);
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Mid));
 			sbuilder.Append("&sku=");
-			sbuilder.Append(r.Sku);
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Sku));
 			sbuilder.Append("&cid=");
-			sbuilder.Append(r.Cid);
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Cid));
 			// For example, Mid "7", Sku "A1", Cid "c" and Pty "x" give URL +
 			// "?mid=7&sku=A1&cid=c&pty=x". An empty Pty drops "&pty=".
 			if(!string.IsNullOrEmpty(r.Pty))
 			{
 				sbuilder.Append("&pty=");
-				sbuilder.Append(r.Pty);
+				sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Pty));
 			}
 			string postData = sbuilder.ToString();
 
