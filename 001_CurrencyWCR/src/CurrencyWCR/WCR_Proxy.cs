@@ -102,20 +102,20 @@ namespace CurrencyWCR
             if (strJSON != null && strJSON != "")
             {
                 ResponseMessage szRSMessage = null;
-                string strBefroe = string.Empty;
+                string strBefore = string.Empty;
                 string strAfter = string.Empty;
                 try
                 {
                     ParseJSON(strJSON, out szRSMessage);
-                    strBefroe = "YOUR_SALT_HERE+convertcurrency" + szRSMessage.m_ListUrls[0];
+                    strBefore = "YOUR_SALT_HERE+convertcurrency" + szRSMessage.m_ListUrls[0];
                 }
                 catch (Exception)
                 {
                     // Content that isn't JSON or names no convertcurrency address can't be checked.
                     return false;
                 }
-                MD5.MD5 szaa = new MD5.MD5 { Value = strBefroe };
-                strAfter = szaa.FingerPrint.ToLower();
+                MD5.MD5 szMD5 = new MD5.MD5 { Value = strBefore };
+                strAfter = szMD5.FingerPrint.ToLower();
                 if (strAfter != szRSMessage.Hash)
                     return false;
                 else
@@ -136,17 +136,17 @@ namespace CurrencyWCR
             response = new ResponseMessage();
             if (strJSON != "")
             {
-                WCRResponse wcRresponse = JSONHelper.Deserialize<WCRResponse>(strJSON);
-                response.Logo1 = wcRresponse.logo1;
-                response.Logo2 = wcRresponse.logo2;
-                response.String1 = wcRresponse.string1;
-                response.String2 = wcRresponse.string2;
-                response.String3 = wcRresponse.string3;
-                response.Link1 = wcRresponse.link1;
-                response.Link2 = wcRresponse.link2;
+                WCRResponse wcrResponse = JSONHelper.Deserialize<WCRResponse>(strJSON);
+                response.Logo1 = wcrResponse.logo1;
+                response.Logo2 = wcrResponse.logo2;
+                response.String1 = wcrResponse.string1;
+                response.String2 = wcrResponse.string2;
+                response.String3 = wcrResponse.string3;
+                response.Link1 = wcrResponse.link1;
+                response.Link2 = wcrResponse.link2;
                 response.m_ListUrls = new List<string>();
-                response.m_ListUrls.Add(wcRresponse.urls[0].convertcurrency);
-                response.Hash = wcRresponse.hash;
+                response.m_ListUrls.Add(wcrResponse.urls[0].convertcurrency);
+                response.Hash = wcrResponse.hash;
             }
         }
 
