@@ -137,31 +137,30 @@ namespace WidgetContentRouter
 		public void RequestMessage(IRequestMessage request)
 		{
 			// A null request is reported as NotFound.
-			IRequestMessage r = request;
-			if (r == null || r.URL == null)
+			if (request == null || request.URL == null)
 			{
 				OnWCRDownloadFinished(string.Empty, WCRRespType.NotFound);
 				return;
 			}
 
-			System.Text.StringBuilder sbuilder = new System.Text.StringBuilder(r.URL);
+			System.Text.StringBuilder sbuilder = new System.Text.StringBuilder(request.URL);
 			sbuilder.Append("?mid=");
-			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Mid));
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(request.Mid));
 			sbuilder.Append("&sku=");
-			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Sku));
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(request.Sku));
 			sbuilder.Append("&cid=");
-			sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Cid));
+			sbuilder.Append(System.Net.WebUtility.UrlEncode(request.Cid));
 			// For example, Mid "7", Sku "A1", Cid "c" and Pty "x" give URL +
 			// "?mid=7&sku=A1&cid=c&pty=x". An empty Pty drops "&pty=".
-			if(!string.IsNullOrEmpty(r.Pty))
+			if(!string.IsNullOrEmpty(request.Pty))
 			{
 				sbuilder.Append("&pty=");
-				sbuilder.Append(System.Net.WebUtility.UrlEncode(r.Pty));
+				sbuilder.Append(System.Net.WebUtility.UrlEncode(request.Pty));
 			}
-			string postData = sbuilder.ToString();
+			string url = sbuilder.ToString();
 
 			//Setting up the request
-			m_HttpWebRequest = System.Net.WebRequest.CreateHttp(postData);
+			m_HttpWebRequest = System.Net.WebRequest.CreateHttp(url);
 
 			//GET
 			m_HttpWebRequest.Method = "GET";
