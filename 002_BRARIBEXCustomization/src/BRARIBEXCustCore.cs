@@ -406,7 +406,7 @@ namespace BRARIBEX.Customization
 	        XElement root = XElement.Load("WMAppManifest.xml");
 	        // SingleOrDefault throws if the manifest contains more than one App element. A missing
 	        // ProductID attribute also throws.
-	        XElement findApp = root.Descendants("App").Select(manifest => manifest).SingleOrDefault();
+	        XElement findApp = root.Descendants("App").SingleOrDefault();
 	        if (null != findApp)
 	        {
 		        productID = findApp.Attribute("ProductID").Value;
